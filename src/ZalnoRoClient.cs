@@ -135,12 +135,12 @@ namespace Dalnonix.ZalnoRo.Client
                 using (var responseMessage = await client.SendAsync(requestMessage).ConfigureAwait(false))
                 {
                     result = await client.HandleResponse<AIResponse>(responseMessage).ConfigureAwait(false);
-                    // With includePrompts the completion comes first, ahead of the prompts.
-                    // Prepend is lazy, so later changes to args.Messages show up when the result
-                    // is enumerated.
+                    // With includePrompts the completion follows the prompts, extending the
+                    // conversation. Append is lazy, so later changes to args.Messages show up when
+                    // the result is enumerated.
                     if(includePrompts) 
                     {
-                        messages = args.Messages.Prepend(result.Completion);
+                        messages = args.Messages.Append(result.Completion);
                     }
                     else 
                     {
