@@ -43,8 +43,9 @@ namespace ZalnoRoService
             {
                 using var buffer = new MemoryStream();
                 await context.Request.Body.CopyToAsync(buffer);
-                context.Items["body"] = buffer.ToArray();
-                if (!IsAuthorized(context.Request, buffer.ToArray(), appKey, secret, singleKey))
+                var body = buffer.ToArray();
+                context.Items["body"] = body;
+                if (!IsAuthorized(context.Request, body, appKey, secret, singleKey))
                 {
                     context.Response.StatusCode = StatusCodes.Status401Unauthorized;
                     return;
