@@ -118,6 +118,9 @@ namespace Dalnonix.ZalnoRo.Client.Tests
 
             args.SingleKey = "wrong-single";
             Assert.Equal(JobStatus.Failed, (await SingleKeyClient().SummarizeDalnonixGraph(args)).Status);
+
+            var queryOnly = new HashSet<DalnonixGraphSourceArgs> { new DalnonixGraphSourceArgs { Query = "pricing" } };
+            Assert.Contains(new DalnonixGraphSourceArgs { Query = "pricing" }, queryOnly);
         }
     }
 }

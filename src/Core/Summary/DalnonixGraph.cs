@@ -92,8 +92,7 @@ namespace Dalnonix.ZalnoRo.Client.Core.Summary
 
         public override int GetHashCode()
         {
-            // Throws NullReferenceException if SourceType, SingleKey or Query is null.
-            return this.SourceType.GetHashCode() + this.SingleKey.GetHashCode() + this.Query.GetHashCode();
+            return (this.SourceType ?? "").GetHashCode() + (this.SingleKey ?? "").GetHashCode() + (this.Query ?? "").GetHashCode();
         }
     }
 }
