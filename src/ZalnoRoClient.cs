@@ -64,10 +64,9 @@ namespace Dalnonix.ZalnoRo.Client
             // RetryAsync(n) allows n retries after the first try, so attempts = 2 means at most 3
             // requests. Only the Core TimeoutException is retried; any other error surfaces at
             // once.
-            var result = await Policy.Handle<TimeoutException>()
+            return await Policy.Handle<TimeoutException>()
                                        .RetryAsync(attempts)
                                        .ExecuteAsync(_getAllModels);
-            return result;
         }
 
         private async Task<IEnumerable<Model>> _getAllModels()
@@ -88,10 +87,9 @@ namespace Dalnonix.ZalnoRo.Client
 
         public async Task<ChatMessage> Complete(AIArgs args, int attempts = 0)
         {
-            var result = await Policy.Handle<TimeoutException>()
+            return await Policy.Handle<TimeoutException>()
                                        .RetryAsync(attempts)
                                        .ExecuteAsync(() => _complete(args));
-            return result;
         }
         private async Task<ChatMessage> _complete(AIArgs args) 
         {
@@ -116,10 +114,9 @@ namespace Dalnonix.ZalnoRo.Client
         }
         public async Task<IEnumerable<ChatMessage>> Extend(AIArgs args, int attempts = 0, bool includePrompts = false)
         {
-            var result = await Policy.Handle<TimeoutException>()
+            return await Policy.Handle<TimeoutException>()
                                        .RetryAsync(attempts)
                                        .ExecuteAsync(() => _extend(args, includePrompts));
-            return result;
         }
         private async Task<IEnumerable<ChatMessage>> _extend(AIArgs args, bool includePrompts = false) 
         {
@@ -153,10 +150,9 @@ namespace Dalnonix.ZalnoRo.Client
 
         public async Task<int> TokensUsed(AIArgs args, int attempts = 0)
         {
-            var result = await Policy.Handle<TimeoutException>()
+            return await Policy.Handle<TimeoutException>()
                                        .RetryAsync(attempts)
                                        .ExecuteAsync(() => _tokensUsed(args));
-            return result;
         }
 
         private async Task<int> _tokensUsed(AIArgs args)
@@ -249,10 +245,9 @@ namespace Dalnonix.ZalnoRo.Client
 
         public async Task<IEnumerable<float>> Embed(string content, int attempts = 0) 
         {
-            var result = await Policy.Handle<TimeoutException>()
+            return await Policy.Handle<TimeoutException>()
                                        .RetryAsync(attempts)
                                        .ExecuteAsync(() => _embed(content));
-            return result;
 
         }
 
