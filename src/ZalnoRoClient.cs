@@ -232,9 +232,9 @@ namespace Dalnonix.ZalnoRo.Client
             }
         }
 
-        private async Task<SummaryResult> _getSummary(string Id)
+        private async Task<SummaryResult> _getSummary(string id)
         {
-            using (var requestMessage = new HttpRequestMessage(HttpMethod.Get, $"/ai/api/summarize/{Id}"))
+            using (var requestMessage = new HttpRequestMessage(HttpMethod.Get, $"/ai/api/summarize/{id}"))
             {
                 using (var responseMessage = await client.SendAsync(requestMessage).ConfigureAwait(false))
                 {
