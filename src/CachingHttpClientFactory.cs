@@ -26,11 +26,11 @@ namespace Dalnonix.ZalnoRo.Client
         }
         public HttpClient Create(Uri endpoint, int timeoutInMilliseconds = 0)
         {
-            var key = createCacheKey(endpoint);
+            var cacheKey = createCacheKey(endpoint);
             // The timeout is not part of the key, so the first Create for a key fixes it for all
             // later callers. Under contention the inner factory may run more than once, but only
             // one client is kept.
-            return clients.GetOrAdd(key.ToString(), (string key) =>
+            return clients.GetOrAdd(cacheKey.ToString(), (string key) =>
             {
                 return innerFactory.Create(endpoint, timeoutInMilliseconds);
             });
