@@ -16,16 +16,12 @@ namespace Dalnonix.ZalnoRo.Client.Hmac
         /// </summary>
         public string Compute(HmacMessage message)
         {
-            string value;
-
             using (var hmac = new HMACSHA256(secret))
             {
                 var result = hmac.ComputeHash(message.ToBytes());
                 // Base64 of the 32-byte digest, always 44 characters.
-                value = Convert.ToBase64String(result);
+                return Convert.ToBase64String(result);
             }
-
-            return value;
         }
     }
 }
